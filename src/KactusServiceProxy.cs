@@ -403,7 +403,7 @@ namespace KactusComBridge
             }
             catch (Exception ex)
             {
-                throw new COMException(ex.Message );
+                throw new COMException(ex.GetType().FullName + ex.Message);
             }
 
         }
