@@ -44,25 +44,25 @@ namespace KactusComBridge
         }
 
         /// <summary>
-        /// Rebuilds the channel and repeats the last login. A login result of 1 is treated as
-        /// failure and raised with the server's error text; any other result lets the caller retry
-        /// its request once.
+        /// Rebuilds the channel and repeats the last login. A login result of 1, or a connection
+        /// error in the login, is treated as failure and raised with its error text; any other
+        /// result lets the caller retry its request once.
         /// </summary>
         private void InicializaServer()
         {
             Set_Appserver(g_valueA, g_valueB);
 
             // Passing g_data_in back through ProgramLogin also stores it again, so repeated
-            // reconnects keep the same login data.
-            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
+            // reconnects keep the same login data. A connection error answers 0 with 0 as the output.
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || g_data_out is int)
             {
                 throw new COMException(g_Txterror);
             }
         }
 
         /// <summary>
-        /// On a communication or timeout error the update is sent again once after reconnecting; an
-        /// error on that second attempt is not caught here and reaches the COM client unwrapped.
+        /// On a communication or timeout error the channel is rebuilt, but the update is not sent
+        /// again, since the server may already have applied it: the client is told instead.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -88,34 +88,18 @@ namespace KactusComBridge
                 // passed on and no reconnect is tried.
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException)
+            catch (CommunicationException ex)
             {
                 
                 InicializaServer();
 
-                oo = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (oo == null)
-                {
-                    return DBNull.Value;
-                }
-                else
-                {
-                    return oo;
-                }
+                throw new COMException(ex.GetType().FullName + Message);
             }
-            catch (TimeoutException )
+            catch (TimeoutException ex)
             { 
                 InicializaServer();
 
-                oo = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (oo == null)
-                {
-                    return DBNull.Value;
-                }
-                else
-                {
-                    return oo;
-                }
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -346,13 +330,18 @@ namespace KactusComBridge
         }
 
         /// <summary>
-        /// Each call builds a new channel and replaces the previous one without closing it. The
-        /// values are kept for later reconnects.
+        /// Each call builds a new channel and aborts the previous one, which may be dead after a
+        /// dropped connection. The values are kept for later reconnects.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             this.g_valueA = valueA;
             this.g_valueB = valueB;
+
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
 
             ServiceWrapper<IKactusWcfService> sw = new ServiceWrapper<IKactusWcfService>(valueA, valueB);
             com = sw.Channel; 
@@ -583,10 +572,6 @@ namespace KactusComBridge
             }
         }
 
-        /// <summary>
-        /// The input cast is repeated inside each retry block because oDataIN is not definitely
-        /// assigned when a catch block runs.
-        /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
             
@@ -607,27 +592,19 @@ namespace KactusComBridge
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException)
+            catch (CommunicationException ex)
             {
-                // The SQL statement is sent again after reconnecting, so a statement that reached
-                // the server before the connection dropped may run twice.
+                // The SQL statement is not sent again after reconnecting, since a statement that
+                // reached the server before the connection dropped would run twice.
                 InicializaServer();
 
-                oDataIN = (Object[])pDataIN;
-                r = com.EjecutarSQL(oDataIN, out oDataOUT, out pStError);
-                pDataOUT = oDataOUT;
-
-                return r;
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
                 InicializaServer();
 
-                oDataIN = (Object[])pDataIN;
-                r = com.EjecutarSQL(oDataIN, out oDataOUT, out pStError);
-                pDataOUT = oDataOUT;
-
-                return r;
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

@@ -204,13 +204,32 @@ public class KactusServiceProxyTests : IDisposable
     {
         Login("admin");
         DropConnection();
-        Assert.Equal(2, proxy.EjecutarSQL(data, out dataOut, out error));
+        Assert.Equal(2, proxy.Progreso(data, out dataOut, out error));
         Assert.Equal(data, dataOut);
         Assert.Equal(2, Printed("ProgramLogin [admin,secret]"));
+
+        // A write that may have reached the server is not sent again; the channel is rebuilt.
+        DropConnection();
+        Assert.Throws<COMException>(() => proxy.EjecutarSQL(data, out dataOut, out error));
+        Assert.Equal(3, Printed("ProgramLogin [admin,secret]"));
+        Assert.Equal(2, proxy.EjecutarSQL(data, out dataOut, out error));
+        DropConnection();
+        object ownerData = null;
+        int errorCount;
+        Assert.Throws<COMException>(() => proxy.AS_ApplyUpdates("dspEmpleados", "delta", 0, out errorCount, ref ownerData));
 
         Login("");
         DropConnection();
         Assert.Equal("No user given", Assert.Throws<COMException>(() => proxy.EjecutarSQL(data, out dataOut, out error)).Message);
+
+        // A connection error in the new login is raised too: this listener drops every connection.
+        Login("admin");
+        host.Abort();
+        TcpListener listener = new TcpListener(IPAddress.Loopback, int.Parse(port));
+        listener.Start();
+        listener.BeginAcceptTcpClient(result => listener.EndAcceptTcpClient(result).Close(), null);
+        Assert.Throws<COMException>(() => proxy.Progreso(data, out dataOut, out error));
+        listener.Stop();
     }
 
     [Fact]
