@@ -16,7 +16,7 @@ namespace KactusComBridge
              /// <summary>
              /// Must be called first, because it creates the channel that every other member uses.
              /// </summary>
-             void Set_Appserver(string valueA, string valueB);
+             void Set_Appserver(string host, string port);
              int ProgramLogin(Object p_data_in, out Object p_data_out, out String p_txtError);
              int Generic(Object pDataIN, out Object pDataOUT);
              DateTime BuscarFechaServidor();

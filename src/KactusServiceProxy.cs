@@ -35,8 +35,8 @@ namespace KactusComBridge
         /// Endpoint settings kept from the last Set_Appserver call so InicializaServer can rebuild
         /// the channel with the same values.
         /// </summary>
-        string g_valueA;
-        string g_valueB;
+        string g_host;
+        string g_port;
 
 
         public KactusServiceProxy()
@@ -50,7 +50,7 @@ namespace KactusComBridge
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
 
             // Passing g_data_in back through ProgramLogin also stores it again, so repeated
             // reconnects keep the same login data. A connection error answers 0 with 0 as the output.
@@ -333,18 +333,17 @@ namespace KactusComBridge
         /// Each call builds a new channel and aborts the previous one, which may be dead after a
         /// dropped connection. The values are kept for later reconnects.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            this.g_valueA = valueA;
-            this.g_valueB = valueB;
+            this.g_host = host;
+            this.g_port = port;
 
             if (com != null)
             {
                 ((IClientChannel)com).Abort();
             }
 
-            ServiceWrapper<IKactusWcfService> sw = new ServiceWrapper<IKactusWcfService>(valueA, valueB);
-            com = sw.Channel; 
+            com = new ServiceWrapper<IKactusWcfService>(host, port).Channel;
         }
         
         void OnChannelFaulted(object sender, EventArgs e)
