@@ -66,20 +66,20 @@ namespace KactusComBridge
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
-            object oo = null;
+            object result = null;
 
             try
             {
-                oo = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 // A null result is returned as DBNull so the COM client receives an empty variant
                 // instead of a null reference.
-                if (oo == null)
+                if (result == null)
                 {
                     return DBNull.Value;
                 }
                 else
                 {
-                    return oo;
+                    return result;
                 }
             }
             catch (FaultException ex)
@@ -116,7 +116,7 @@ namespace KactusComBridge
         /// </summary>
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object Params, ref object OwnerData)
         {
-            object oo = null;
+            object result = null;
             
             if (CommandText == null)
             {
@@ -144,13 +144,13 @@ namespace KactusComBridge
 
             try
             { 
-                oo = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref oParams, ref OwnerData);
+                result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref oParams, ref OwnerData);
 
                 // Params is reset to an empty string on return; the array sent back by the service
                 // in oParams is not copied to the caller.
                 Params = "";
 
-                return oo;
+                return result;
             }
             catch (FaultException ex)
             {
@@ -160,21 +160,21 @@ namespace KactusComBridge
             {
                 InicializaServer();
 
-                oo = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref oParams, ref OwnerData);
+                result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref oParams, ref OwnerData);
 
                 Params = "";
 
-                return oo;
+                return result;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
 
-                oo = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref oParams, ref OwnerData);
+                result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref oParams, ref OwnerData);
 
                 Params = "";
 
-                return oo;
+                return result;
             }
             catch (Exception ex)
             {
@@ -489,12 +489,12 @@ namespace KactusComBridge
         {
             try
             {
-                Object[] pDataIn = (object[])pArrPrograma;
-                Object[] pDataOut;
+                Object[] oDataIn = (object[])pArrPrograma;
+                Object[] oDataOut;
 
-                com.BuscarPathProgramaArreglo(pDataIn, pStParams, pStTipUsua, pStCodUsua, out pDataOut);
+                com.BuscarPathProgramaArreglo(oDataIn, pStParams, pStTipUsua, pStCodUsua, out oDataOut);
 
-                pDataOUT = pDataOut;
+                pDataOUT = oDataOut;
             }
             catch (FaultException ex)
             {
@@ -518,12 +518,7 @@ namespace KactusComBridge
         {
             try
             {
-                Object[] pDataIn;
-                pDataIn = (Object[])pDataIN;
-
-                int r = com.GenerarRMT(pDataIn);
-
-                return r;
+                return com.GenerarRMT((Object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -548,10 +543,7 @@ namespace KactusComBridge
             
             try
             {
-                object[] pDataIn;
-                pDataIn = (Object[])pDataIN;
-
-                com.AsignaEmpresa(pDataIn);
+                com.AsignaEmpresa((Object[])pDataIN);
             }
             catch (FaultException ex)
             {
