@@ -4,7 +4,6 @@ using KactusDiscovery;
 using System.ServiceModel;
 using KactusComBridge.ServiceReference;
 
-#pragma warning disable 1998
 namespace KactusComBridge
 {
     [Guid("7311A0A0-96D4-4241-AEFD-A1F6F435FAAA")]
@@ -131,8 +130,7 @@ namespace KactusComBridge
             }
 
             Object[] oParams; 
-            // The DBNull test is redundant after the check above but does not change the result.
-            if (Params is Object[]  && !(Params is DBNull))
+            if (Params is Object[])
             {
                 oParams = (Object[])Params;
             }
