@@ -222,7 +222,7 @@ public class KactusServiceProxyTests : IDisposable
         DropConnection();
         Assert.Equal("No user given", Assert.Throws<COMException>(() => proxy.EjecutarSQL(data, out dataOut, out error)).Message);
 
-        // A connection error in the new login is raised too: this listener drops every connection.
+        // A connection error in the new login is raised too: this listener closes the connection it accepts.
         Login("admin");
         host.Abort();
         TcpListener listener = new TcpListener(IPAddress.Loopback, int.Parse(port));
